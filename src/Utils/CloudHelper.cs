@@ -12,7 +12,7 @@ namespace VigilEmailAPI.Core.Utils
     /// </summary>
     public static class CloudHelper
     {
-        private static string _emailConnectionString = "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>";
+        private static string _emailConnectionString = Environment.GetEnvironmentVariable("EMAIL_STORAGE_CONNECTION_STRING") ?? "DefaultEndpointsProtocol=https;AccountName=<storage-account-name>;AccountKey=<storage-account-key>";
 
         /// <summary>
         /// Throws when the connection string has no "AccountName" segment, before any parse; a null
