@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Microsoft.WindowsAzure.Storage;
 using Microsoft.WindowsAzure.Storage.Queue;
 using Newtonsoft.Json;
 using VigilEmailAPI.Core.Utils;
@@ -125,7 +126,9 @@ namespace VigilEmailAPI.Core.Models
                 blockBlob = container.GetBlockBlobReference(fileName);
             }
 
-            blockBlob.UploadFromStream(file);
+            // Writes only if the name is still free, so a concurrent upload of the same name fails
+            // with 409 Conflict instead of overwriting the other attachment.
+            blockBlob.UploadFromStream(file, AccessCondition.GenerateIfNotExistsCondition());
             return blockBlob.Uri.ToString();
         }
     }
