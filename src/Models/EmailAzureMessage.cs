@@ -47,7 +47,7 @@ namespace VigilEmailAPI.Core.Models
             get { return _attachments; }
         }
 
-        private List<EmailAzureAttachment> _attachments { get; }
+        private readonly List<EmailAzureAttachment> _attachments;
 
         public EmailAzureMessage()
         {
