@@ -81,8 +81,7 @@ namespace VigilEmailAPI.Core.Utils
         public static CloudBlobClient GetClientReference(string connectionString)
         {
             CloudStorageAccount storageAccount = CloudStorageAccount.Parse(connectionString);
-            CloudBlobClient blobClient = storageAccount.CreateCloudBlobClient();
-            return blobClient;
+            return storageAccount.CreateCloudBlobClient();
         }
     }
 }
